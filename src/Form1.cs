@@ -16,6 +16,7 @@ using System.Drawing;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 
 
 
@@ -210,7 +211,7 @@ namespace BrasaRio
                         byte[] fileBytes = await response.Content.ReadAsByteArrayAsync();
 
                         // Save the file to the temporary directory
-                        await File.WriteAllBytesAsync(filePath, fileBytes);
+                        File.WriteAllBytes(filePath, fileBytes);
                         Console.WriteLine($"File downloaded and saved to: {filePath}");
                     }
                 }
@@ -457,19 +458,19 @@ namespace BrasaRio
                     foreach (var line in File.ReadLines(filePath))
                     {
                         var trimmedLine = line.Trim();
-                        if (string.IsNullOrEmpty(trimmedLine) || trimmedLine.StartsWith(';'))
+                        if (string.IsNullOrEmpty(trimmedLine) || trimmedLine.StartsWith(";"))
                         {
                             continue; // Skip empty lines and comments
                         }
 
-                        if (trimmedLine.StartsWith('[') && trimmedLine.EndsWith(']'))
+                        if (trimmedLine.StartsWith("[") && trimmedLine.EndsWith("]"))
                         {
                             currentSection = trimmedLine[1..^1];
                             _data[currentSection] = [];
                         }
                         else if (currentSection != null)
                         {
-                            var keyValue = trimmedLine.Split('=', 2);
+                            var keyValue = trimmedLine.Split(new[] { '=' }, 2);
                             if (keyValue.Length == 2)
                             {
                                 var key = keyValue[0].Trim();
@@ -985,7 +986,16 @@ namespace BrasaRio
                     }
                 }
 
-                System.IO.Compression.ZipFile.ExtractToDirectory(tempZipPath, extractPath, true);
+                using (var archive = ZipFile.OpenRead(tempZipPath))
+                {
+                    foreach (var entry in archive.Entries)
+                    {
+                        string target = Path.Combine(extractPath, entry.FullName);
+                        Directory.CreateDirectory(Path.GetDirectoryName(target));
+                        if (entry.Name.Length > 0)
+                            entry.ExtractToFile(target, true);
+                    }
+                }
                 File.Delete(tempZipPath);
             }
 
