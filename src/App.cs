@@ -55,13 +55,11 @@ namespace BrasaRio
                 try
                 {
                     Process.Start(psi);
-                    // Shutdown is only queued here; OnStartup still runs afterwards, and the
-                    // elevated copy may find this instance's mutex.
-                    Current.Shutdown(); // Закрываем текущий процесс
+                    Environment.Exit(0); // Закрываем текущий процесс
                 }
                 catch
                 {
-                    Current.Shutdown(); // Выйти, если UAC отклонен
+                    Environment.Exit(0); // Выйти, если UAC отклонен
                     return;
                 }
             }
@@ -137,15 +135,13 @@ namespace BrasaRio
                 }
             });
 
-            // Calls StartGame(true) just like Classic, so both items currently start the game the
-            // same way.
             var classicNewEraItem = new Forms.ToolStripMenuItem("New Era", null, (s, ev) =>
             {
                 if (IsGameReady)
                 {
                     (
                         Current.MainWindow as MainWindow
-                    )?.StartGame(true);
+                    )?.StartGame(false);
                 }
                 else
                 {
@@ -310,7 +306,7 @@ namespace BrasaRio
                     "Да, точно",
                     "Отмена"
                 );
-                if (dlg != CustomDialogResult.Yes)
+                if (dlg != CustomDialog.DialogChoice.Yes)
                 {
                     return; // Не выходим, если нажали "Отмена"
                 }

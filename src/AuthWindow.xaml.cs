@@ -112,6 +112,9 @@ namespace BrasaRio
                         // such as the reCAPTCHA iframe. The pass is harmless when repeated because
                         // it only removes or restyles elements it finds.
                         await webView.ExecuteScriptAsync(fixLayoutScript);
+
+                        await EnsureCaptchaVisible();
+                        await CheckCookies();
                     }
                 };
 
@@ -147,7 +150,7 @@ namespace BrasaRio
         private async Task ApplyMinimalViewStyles()
         {
             // Извлекаем только нужные блоки и перестраиваем структуру
-            string script = @"
+            string script = @"(() => {
         // Сохраняем только нужные элементы
         const form = document.querySelector('form[action=\""/auth/\""]');
         if (!form) return;
@@ -197,7 +200,7 @@ namespace BrasaRio
             loginBtn.style.padding = '10px 20px';
             loginBtn.style.marginTop = '20px';
         }
-    ";
+    })()";
 
             // Выполняем до трёх раз
             for (int i = 0; i < 3; i++)
@@ -236,13 +239,13 @@ namespace BrasaRio
 
         private async Task EnsureCaptchaVisible()
         {
-            string script = @"
+            string script = @"(() => {
         const recaptcha = document.querySelector('.g-recaptcha');
         if (recaptcha) {
             return recaptcha.offsetParent !== null;
         }
         return false;
-    ";
+    })()";
 
             var isVisible = await webView.ExecuteScriptAsync(script);
             // The result is JSON text, so it is compared to "false". Any other reply, such as

@@ -9,7 +9,7 @@ namespace BrasaRio
     public partial class CustomDialog : Window
     {
         /// <summary>
-        /// Read in the constructor, before an object initializer can set it.
+        /// Applied when the dialog loads, so an object initializer can set it.
         /// </summary>
         public bool ShowWarningIcon = false;
         public enum DialogChoice { Yes, Browse, No }
@@ -43,9 +43,6 @@ namespace BrasaRio
         {
             InitializeComponent();
 
-            if (ShowWarningIcon)
-                WarningIcon.Visibility = Visibility.Visible;
-
             Topmost = true;
             ShowInTaskbar = false;
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
@@ -54,6 +51,9 @@ namespace BrasaRio
 
         private void SettingsWindow_Loaded(object sender, RoutedEventArgs e)
         {
+            if (ShowWarningIcon)
+                WarningIcon.Visibility = Visibility.Visible;
+
             Activate();
             this.Focus();
             WindowBlurHelper.EnableBlur(this);

@@ -196,13 +196,13 @@ namespace BrasaRio
                             var result = DialogHelper.ShowCustomDialog(
                                 this,
                                 $"Спасибо! Ваше сообщение успешно отправлено.",
-                                okText: "Ок",
-                                cancelText: "Назад"
+                                yesText: "Ок",
+                                noText: "Назад"
                             );
 
                             // OK closes the window. Choosing Back keeps it open with the entered
                             // text, and finally re-enables Send so the user can edit and resend.
-                            if (result == DialogHelper.DialogResult.OK)
+                            if (result == CustomDialog.DialogChoice.Yes)
                             {
                                 Close();
                                 return;
@@ -215,11 +215,11 @@ namespace BrasaRio
                             var result = DialogHelper.ShowCustomDialog(
                                 this,
                                 $"Ошибка при отправке: {response.StatusCode}\n{responseContent}",
-                                okText: "Ок",
-                                cancelText: "Назад"
+                                yesText: "Ок",
+                                noText: "Назад"
                             );
 
-                            if (result == DialogHelper.DialogResult.OK)
+                            if (result == CustomDialog.DialogChoice.Yes)
                             {
                                 Console.WriteLine($"Ошибка при отправке: {response.StatusCode}\n{responseContent}");
                                 Close();
@@ -235,11 +235,11 @@ namespace BrasaRio
                 var result = DialogHelper.ShowCustomDialog(
                     this,
                     $"Произошла ошибка: {ex.Message}",
-                    okText: "Ок",
-                    cancelText: "Назад"
+                    yesText: "Ок",
+                    noText: "Назад"
                 );
 
-                if (result == DialogHelper.DialogResult.OK)
+                if (result == CustomDialog.DialogChoice.Yes)
                 {
                     Console.WriteLine("Произошла ошибка: " + ex.Message);
                     Close();
