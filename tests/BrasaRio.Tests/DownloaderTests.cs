@@ -140,7 +140,7 @@ namespace BrasaRio.Tests
             Assert.Equal(0, new FileInfo(_target).Length);
 
             downloader.Resume();
-            await download;
+            Assert.Same(download, await Task.WhenAny(download, Task.Delay(10_000)));
             Assert.Equal(_source, File.ReadAllBytes(_target));
         }
 
@@ -154,6 +154,7 @@ namespace BrasaRio.Tests
 
             downloader.Cancel();
 
+            Assert.Same(download, await Task.WhenAny(download, Task.Delay(10_000)));
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => download);
             Assert.True(downloader.IsFinished);
         }
