@@ -38,12 +38,14 @@ namespace BrasaRio
         private List<GameManifest> _manifests;
         private AsyncManualResetEvent _pauseEvent;
         private readonly DispatcherTimer _onlineTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(10) };
+        private readonly Storyboard _showProgressBar;
 
         public MainWindow()
         {
             InitializeComponent();
             // The storyboard is started from code without a name scope, so it gets its target here.
-            Storyboard.SetTarget((Storyboard)FindResource("ShowProgressBarStoryboard"), progressLoadGame);
+            _showProgressBar = (Storyboard)FindResource("ShowProgressBarStoryboard");
+            Storyboard.SetTarget(_showProgressBar, progressLoadGame);
 
             LoadNicknames();
             ClassicRadio.IsChecked = Settings.GetLastSelectedServer() == Settings.ServerType.Classic;
@@ -148,6 +150,7 @@ namespace BrasaRio
             LoadSpinner.Visibility = Visibility.Visible;
             progressLoadGame.Visibility = Visibility.Visible;
             progressLoadGame.IsIndeterminate = true;
+            _showProgressBar.Begin();
             textLoaderPrint.Text = "Проверка файлов...";
 
             string gameFolder = Settings.GameFolder;
