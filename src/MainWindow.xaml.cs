@@ -175,11 +175,6 @@ namespace BrasaRio
                 if (files.Count > 0)
                     await DownloadFilesAsync(gameFolder, files);
 
-                _currentDownloadState = DownloadState.None;
-                LoadSpinner.Visibility = Visibility.Collapsed;
-                BtnPause.Visibility = Visibility.Collapsed;
-                BtnResume.Visibility = Visibility.Collapsed;
-                progressLoadGame.IsIndeterminate = false;
                 progressLoadGame.Value = 100;
                 textLoaderPrint.Text = "Игра готова к запуску";
                 App.IsGameReady = true;
@@ -189,14 +184,17 @@ namespace BrasaRio
             }
             catch (Exception ex)
             {
+                BtnReload.Visibility = Visibility.Visible;
+                textLoaderPrint.Text = ex.Message;
+                throw;
+            }
+            finally
+            {
                 _currentDownloadState = DownloadState.None;
                 LoadSpinner.Visibility = Visibility.Collapsed;
                 BtnPause.Visibility = Visibility.Collapsed;
                 BtnResume.Visibility = Visibility.Collapsed;
-                BtnReload.Visibility = Visibility.Visible;
                 progressLoadGame.IsIndeterminate = false;
-                textLoaderPrint.Text = ex.Message;
-                throw;
             }
 
             if (!skipGameStart)
