@@ -53,7 +53,7 @@ namespace BrasaRio
                 webView.CoreWebView2.Settings.AreDefaultContextMenusEnabled = false;
 
                 // Функция для фиксации layout
-                string fixLayoutScript = @"
+                string fixLayoutScript = @"(() => {
             // Удаляем навигационные элементы
             document.querySelector('nav.navbar')?.remove();
             document.querySelector('div.subnavbar')?.remove();
@@ -92,7 +92,7 @@ namespace BrasaRio
                 recaptchaIframe.style.margin = '0 auto';
                 recaptchaIframe.style.display = 'block';
             }
-        ";
+        })();";
 
                 // Применяем скрипт после каждого перехода
                 webView.CoreWebView2.NavigationCompleted += async (s, args) =>
@@ -102,8 +102,8 @@ namespace BrasaRio
                     {
                         await webView.ExecuteScriptAsync(@"
                     " + fixLayoutScript + @"
-                    document.getElementById('username').value = '12321';
-                    document.getElementById('password').value = '123213';
+                    if (!document.getElementById('username').value) document.getElementById('username').value = '12321';
+                    if (!document.getElementById('password').value) document.getElementById('password').value = '123213';
                 ");
 
                         // Повторное применение через 500 мс (для динамических элементов)
@@ -210,11 +210,11 @@ namespace BrasaRio
                 await webView.ExecuteScriptAsync(script);
 
                 // Проверяем, успешно ли применились стили
-                var isReady = await webView.ExecuteScriptAsync(@"
+                var isReady = await webView.ExecuteScriptAsync(@"(() => {
             const hasCaptcha = document.querySelector('.g-recaptcha') !== null;
             const hasButton = document.querySelector('.login-action') !== null;
-            hasCaptcha && hasButton;
-        ");
+            return hasCaptcha && hasButton;
+        })()");
 
                 // ExecuteScriptAsync returns the result as JSON text, so a boolean comes back as
                 // the string "true", not a bool.

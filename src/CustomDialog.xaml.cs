@@ -37,6 +37,19 @@ namespace BrasaRio
         }
 
         /// <summary>
+        /// Shows the browse button with this text; null or empty keeps it hidden.
+        /// </summary>
+        public string BrowseText
+        {
+            get => BrowseButton.Content?.ToString();
+            set
+            {
+                BrowseButton.Content = value;
+                BrowseButton.Visibility = string.IsNullOrEmpty(value) ? Visibility.Collapsed : Visibility.Visible;
+            }
+        }
+
+        /// <summary>
         /// Topmost, no taskbar entry, centred on screen.
         /// </summary>
         public CustomDialog()

@@ -18,7 +18,8 @@ namespace BrasaRio
                 Owner = owner,
                 DialogText = text,
                 YesText = yesText,
-                NoText = noText
+                NoText = noText,
+                BrowseText = browseText
             };
 
             // The animation runs on Loaded so that it starts once the window exists. Scale goes 0

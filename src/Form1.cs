@@ -223,6 +223,7 @@ namespace BrasaRio
             }
             catch (Exception ex) {
                 Console.WriteLine($"An error occurred: {ex.Message}");
+                errorlog.Text = $"An error occurred: {ex.Message}";
             }
         }
 
@@ -787,12 +788,14 @@ namespace BrasaRio
                     errorlog.Text = "Failed to deserialize config.json or it is empty.";
                 }
 
+                await Task.WhenAll(configDictionary.Select(kvp => ProxyFromConfigAsync(kvp.Key, kvp.Value)));
 
                 errorlog.Text = "Connected to server. Do not exit patcher.";
                 progressBar.Value = 100;
             }
             catch
             { 
+                errorlog.Text = "Error connecting to server.";
             }
         }
 
@@ -898,6 +901,7 @@ namespace BrasaRio
                 catch (Exception ex)
                 {
                     LogMessage("Error: " + ex.Message);
+                    throw;
                 }
             }
             public async Task ApplyPatchesAsync()
@@ -936,6 +940,7 @@ namespace BrasaRio
                 catch (Exception ex)
                 {
                     LogMessage("Error: " + ex.Message);
+                    throw;
                 }
             }
 

@@ -370,8 +370,8 @@ namespace BrasaRio
         }
 
         /// <summary>
-        /// Shows a modal CustomDialog owned by this window with a pop-in animation. browseText is
-        /// accepted but never used here.
+        /// Shows a modal CustomDialog owned by this window with a pop-in animation. browseText, when
+        /// given, shows the browse button.
         /// </summary>
         public CustomDialog.DialogChoice ShowCustomDialog(string text,
             string yesText,
@@ -384,6 +384,7 @@ namespace BrasaRio
                 DialogText = text,
                 YesText = yesText,
                 NoText = noText,
+                BrowseText = browseText,
             };
 
             // The animation starts on Loaded, because the dialog's visual exists only then and

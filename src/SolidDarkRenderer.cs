@@ -8,10 +8,10 @@ namespace BrasaRio
     {
         protected override void OnRenderToolStripBackground(System.Windows.Forms.ToolStripRenderEventArgs e)
         {
-            // A new brush is created on every paint and never disposed.
-            e.Graphics.FillRectangle(
-                new System.Drawing.SolidBrush(Color.FromArgb(40, 44, 52)),
-                e.AffectedBounds);
+            using (var brush = new System.Drawing.SolidBrush(Color.FromArgb(40, 44, 52)))
+                e.Graphics.FillRectangle(
+                    brush,
+                    e.AffectedBounds);
         }
         protected override void OnRenderMenuItemBackground(System.Windows.Forms.ToolStripItemRenderEventArgs e)
         {
@@ -19,7 +19,8 @@ namespace BrasaRio
             // Bounds.
             var rect = new Rectangle(Point.Empty, e.Item.Size);
             var back = e.Item.Selected ? Color.FromArgb(60, 64, 72) : Color.FromArgb(40, 44, 52);
-            e.Graphics.FillRectangle(new System.Drawing.SolidBrush(back), rect);
+            using (var brush = new System.Drawing.SolidBrush(back))
+                e.Graphics.FillRectangle(brush, rect);
         }
 
         protected override void OnRenderItemText(System.Windows.Forms.ToolStripItemTextRenderEventArgs e)

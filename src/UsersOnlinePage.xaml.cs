@@ -46,13 +46,14 @@ namespace BrasaRio
             // marked Focusable.
             this.PreviewKeyDown += HandleEscKey;
             this.Loaded += UsersOnlinePage_Loaded;
+            this.Unloaded += (s, e) => _timer?.Stop();
             // Must stay set for the _players binding in the XAML to resolve.
             this.DataContext = this;
 
         }
         /// <summary>
-        /// Each Loaded event creates a new timer, so re-adding this same page instance to a frame
-        /// adds a second poller.
+        /// Each Loaded event creates a new timer; Unloaded stops the previous one, so re-adding this
+        /// same page instance to a frame keeps one poller.
         /// </summary>
         private async void UsersOnlinePage_Loaded(object sender, RoutedEventArgs e)
         {

@@ -433,8 +433,9 @@ namespace SettingsLauncher
                 });
                 File.WriteAllText(configPath, json);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine($"[ERROR] Не удалось сохранить настройки: {ex.Message}");
             }
         }
         public static void UpdateNicknamePassword(string nickname, string password)
