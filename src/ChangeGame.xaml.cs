@@ -19,13 +19,13 @@ namespace BrasaRio
         public ChangeGame()
         {
             InitializeComponent();
-            Loaded += SettingsWindow_Loaded;
+            Loaded += ChangeGame_Loaded;
             DataContext = this;
             // Runs in the constructor, so the list is filled before the first layout.
             LoadBuildsFromSettings();
         }
 
-        private void SettingsWindow_Loaded(object sender, RoutedEventArgs e)
+        private void ChangeGame_Loaded(object sender, RoutedEventArgs e)
         {
             WindowBlurHelper.EnableBlur(this);
         }

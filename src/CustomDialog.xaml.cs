@@ -59,10 +59,10 @@ namespace BrasaRio
             Topmost = true;
             ShowInTaskbar = false;
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            Loaded += SettingsWindow_Loaded;
+            Loaded += CustomDialog_Loaded;
         }
 
-        private void SettingsWindow_Loaded(object sender, RoutedEventArgs e)
+        private void CustomDialog_Loaded(object sender, RoutedEventArgs e)
         {
             if (ShowWarningIcon)
                 WarningIcon.Visibility = Visibility.Visible;

@@ -25,14 +25,14 @@ namespace BrasaRio
         public FeedbackWindow()
         {
             InitializeComponent();
-            Loaded += SettingsWindow_Loaded;
+            Loaded += FeedbackWindow_Loaded;
         }
 
         /// <summary>
         /// Activates and focuses the window once it has loaded, then turns on the glass blur, which
         /// needs the window to exist on screen.
         /// </summary>
-        private void SettingsWindow_Loaded(object sender, RoutedEventArgs e)
+        private void FeedbackWindow_Loaded(object sender, RoutedEventArgs e)
         {
             this.Activate();
             this.Focus();

@@ -13,7 +13,7 @@ namespace BrasaRio
         public HappyBithday()
         {
             InitializeComponent();
-            Loaded += SettingsWindow_Loaded;
+            Loaded += HappyBithday_Loaded;
 
             // Confetti starts in the constructor, before the window is shown, and plays on
             // ConfettiCanvas.
@@ -58,7 +58,7 @@ namespace BrasaRio
             WindowState = WindowState.Minimized;
         }
 
-        private void SettingsWindow_Loaded(object sender, RoutedEventArgs e)
+        private void HappyBithday_Loaded(object sender, RoutedEventArgs e)
         {
             // Включить эффект стекла
             WindowBlurHelper.EnableBlur(this);

@@ -9,9 +9,9 @@ namespace BrasaRio
         public MobileInfoWindow()
         {
             InitializeComponent();
-            Loaded += SettingsWindow_Loaded;
+            Loaded += MobileInfoWindow_Loaded;
         }
-        private void SettingsWindow_Loaded(object sender, RoutedEventArgs e)
+        private void MobileInfoWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // Включить эффект стекла
             WindowBlurHelper.EnableBlur(this);
