@@ -135,7 +135,7 @@ namespace BrasaRio
                 }
             });
 
-            var classicNewEraItem = new Forms.ToolStripMenuItem("New Era", null, (s, ev) =>
+            var newEraItem = new Forms.ToolStripMenuItem("New Era", null, (s, ev) =>
             {
                 if (IsGameReady)
                 {
@@ -150,7 +150,7 @@ namespace BrasaRio
             });
             playMenu.DropDownItems.Add(classicItem);
 
-            playMenu.DropDownItems.Add(classicNewEraItem);
+            playMenu.DropDownItems.Add(newEraItem);
 
             // --- сборка всего меню ---
             trayMenu.Items.Add(playMenu);

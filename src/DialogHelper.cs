@@ -57,7 +57,7 @@ namespace BrasaRio
                     }
                 };
 
-                var storyboardX = new Storyboard();
+                var storyboard = new Storyboard();
 
                 Storyboard.SetTarget(scaleAnimX_Up, scale);
                 Storyboard.SetTarget(scaleAnimX_Down, scale);
@@ -65,8 +65,8 @@ namespace BrasaRio
                 Storyboard.SetTargetProperty(scaleAnimX_Up, new PropertyPath(ScaleTransform.ScaleXProperty));
                 Storyboard.SetTargetProperty(scaleAnimX_Down, new PropertyPath(ScaleTransform.ScaleXProperty));
 
-                storyboardX.Children.Add(scaleAnimX_Up);
-                storyboardX.Children.Add(scaleAnimX_Down);
+                storyboard.Children.Add(scaleAnimX_Up);
+                storyboard.Children.Add(scaleAnimX_Down);
 
                 // An animation carries one target property, so Y uses clones of the X animations
                 // with the same timing.
@@ -79,11 +79,11 @@ namespace BrasaRio
                 Storyboard.SetTargetProperty(scaleAnimY_Up, new PropertyPath(ScaleTransform.ScaleYProperty));
                 Storyboard.SetTargetProperty(scaleAnimY_Down, new PropertyPath(ScaleTransform.ScaleYProperty));
 
-                storyboardX.Children.Add(scaleAnimY_Up);
-                storyboardX.Children.Add(scaleAnimY_Down);
+                storyboard.Children.Add(scaleAnimY_Up);
+                storyboard.Children.Add(scaleAnimY_Down);
 
                 // One storyboard drives both axes, so X and Y stay in step.
-                storyboardX.Begin();
+                storyboard.Begin();
             };
 
             // Blocks until the dialog closes; Result is read after it returns.

@@ -412,13 +412,13 @@ namespace BrasaRio
                     BeginTime = TimeSpan.FromMilliseconds(180),
                     EasingFunction = new SineEase { EasingMode = EasingMode.EaseInOut }
                 };
-                var stepX = new Storyboard();
+                var storyboard = new Storyboard();
                 Storyboard.SetTarget(growX, scale);
                 Storyboard.SetTarget(shrinkX, scale);
                 Storyboard.SetTargetProperty(growX, new PropertyPath(ScaleTransform.ScaleXProperty));
                 Storyboard.SetTargetProperty(shrinkX, new PropertyPath(ScaleTransform.ScaleXProperty));
-                stepX.Children.Add(growX);
-                stepX.Children.Add(shrinkX);
+                storyboard.Children.Add(growX);
+                storyboard.Children.Add(shrinkX);
 
                 // Clones keep the same timings and easing, but each animation can target only one
                 // property, so Y needs its own copies.
@@ -428,10 +428,10 @@ namespace BrasaRio
                 Storyboard.SetTarget(shrinkY, scale);
                 Storyboard.SetTargetProperty(growY, new PropertyPath(ScaleTransform.ScaleYProperty));
                 Storyboard.SetTargetProperty(shrinkY, new PropertyPath(ScaleTransform.ScaleYProperty));
-                stepX.Children.Add(growY);
-                stepX.Children.Add(shrinkY);
+                storyboard.Children.Add(growY);
+                storyboard.Children.Add(shrinkY);
 
-                stepX.Begin();
+                storyboard.Begin();
             };
 
             dlg.ShowDialog();
