@@ -53,7 +53,7 @@ namespace BrasaRio
             _onlineTimer.Tick += async (s, e) => await UpdateServerOnlineAsync();
         }
 
-        private string SelectedServerAddress => (ClassicRadio.IsChecked == true ? Settings.api1 : Settings.api2).ToString();
+        private string SelectedServerAddress => ClassicRadio.IsChecked == true ? Settings.api1 : Settings.api2;
 
         private async void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
@@ -112,7 +112,7 @@ namespace BrasaRio
             Settings.SetLastSelectedServer(isClassic ? Settings.ServerType.Classic : Settings.ServerType.NewEra);
             LoadNicknames();
 
-            string[] address = (isClassic ? Settings.api1 : Settings.api2).ToString().Split(':');
+            string[] address = (isClassic ? Settings.api1 : Settings.api2).Split(':');
             string gameExe = Path.Combine(Settings.GameFolder, "gta_sa.exe");
             if (!File.Exists(gameExe))
             {

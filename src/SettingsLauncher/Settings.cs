@@ -32,7 +32,7 @@ namespace SettingsLauncher
                     }
                 }
                 catch { }
-                return defaulturl.ToString();
+                return defaulturl;
             }
         }
         public static IReadOnlyList<BrasaRio.BuildItem> GetBuilds()
@@ -74,11 +74,11 @@ namespace SettingsLauncher
         public static GameCheckType CheckGameType { get; private set; }
         public static string GameFolder { get; set; }
         public static short games = 1;
-        public static object defaulturl = "http://203.0.113.10:8081";
+        public static string defaulturl = "http://203.0.113.10:8081";
         public static string OnlineServerUrl = "http://203.0.113.10:8082";
-        public static object api1 = "203.0.113.20:7777";
-        public static object api2 = "203.0.113.21:5555";
-        public static object app_update = "vk.com/update_archive.zip";
+        public static string api1 = "203.0.113.20:7777";
+        public static string api2 = "203.0.113.21:5555";
+        public static string app_update = "vk.com/update_archive.zip";
         private static List<string> _activeManifests = new List<string>();
         public enum ServerType
         {
