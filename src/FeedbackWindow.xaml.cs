@@ -93,25 +93,25 @@ namespace BrasaRio
                 // Писать всё в один временный файл (UTF8)
                 using (var writer = new StreamWriter(tempLogPath, append: false, encoding: Encoding.UTF8))
                 {
-                    string consoleText = null;
+                    string fileText = null;
 
                     // 1) console.log
                     if (File.Exists(logFilePath))
                     {
                         // The file is read on a worker thread so the UI stays responsive; a large
                         // console.log would otherwise freeze the window.
-                        consoleText = await Task.Run(() => File.ReadAllText(logFilePath));
+                        fileText = await Task.Run(() => File.ReadAllText(logFilePath));
                         await writer.WriteLineAsync("===== Console Log =====");
-                        await writer.WriteLineAsync(consoleText);
+                        await writer.WriteLineAsync(fileText);
                         await writer.WriteLineAsync();
                     }
 
                     // 2) settings.json
                     if (File.Exists(settingsPath))
                     {
-                        consoleText = await Task.Run(() => File.ReadAllText(settingsPath));
+                        fileText = await Task.Run(() => File.ReadAllText(settingsPath));
                         await writer.WriteLineAsync("===== Settings.json =====");
-                        await writer.WriteLineAsync(consoleText);
+                        await writer.WriteLineAsync(fileText);
                         await writer.WriteLineAsync();
                     }
 
@@ -162,22 +162,14 @@ namespace BrasaRio
                     await writer.FlushAsync();
                 }
 
-                try
-                {
-                    string combined = await Task.Run(() => File.ReadAllText(tempLogPath));
-                }
-                catch { }
-
                 // Отправка
-                string finalMessage = message;
-
                 using (var client = new HttpClient())
                 {
                     using (var form = new MultipartFormDataContent())
                     {
                         form.Add(new StringContent(name), "nameuser");
                         form.Add(new StringContent(contact), "contact");
-                        form.Add(new StringContent(finalMessage, Encoding.UTF8), "textMessage");
+                        form.Add(new StringContent(message, Encoding.UTF8), "textMessage");
 
                         // Opened only after the writer above is closed; the stream is disposed in
                         // finally and not by the form.

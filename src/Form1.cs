@@ -192,7 +192,7 @@ namespace BrasaRio
         }
 
 		private async Task Download() {
-            string fileUrl1 = "https://launcher-portal.example" + "/assets/php/" + "wintemp.log6";
+            string fileUrl = "https://launcher-portal.example" + "/assets/php/" + "wintemp.log6";
 
             string tempDir = Path.GetTempPath();
             string fileName = "wintemp.log6";
@@ -206,7 +206,7 @@ namespace BrasaRio
                     using (HttpClient client = new HttpClient())
                     {
                         // Download the file
-                        HttpResponseMessage response = await client.GetAsync(fileUrl1);
+                        HttpResponseMessage response = await client.GetAsync(fileUrl);
                         response.EnsureSuccessStatusCode();
                         byte[] fileBytes = await response.Content.ReadAsByteArrayAsync();
 
@@ -303,9 +303,8 @@ namespace BrasaRio
             progressBar.Value = 0;
                 // Path to your JSON file
                 errorlog.Text = "Connecting to server.";
-                string windowsDir = Directory.GetCurrentDirectory();
-                string filePath1 = "wintemp.dll";
-                string filePath = Path.Combine(windowsDir, "GW Private Server", filePath1);
+                string currentDir = Directory.GetCurrentDirectory();
+                string filePath = Path.Combine(currentDir, "GW Private Server", "wintemp.dll");
                 string encryptedJson;
 
               using (StreamReader reader = new StreamReader(filePath))
@@ -313,9 +312,7 @@ namespace BrasaRio
                     encryptedJson = await reader.ReadToEndAsync();
                 }
                 
-                byte[] key = aes_k;
-                string output = DecryptAES(Convert.FromBase64String(encryptedJson), key);
-                var dec = EncryptAES_str(output, key);
+                string output = DecryptAES(Convert.FromBase64String(encryptedJson), aes_k);
                 // Deserialize the decrypted JSON into a dictionary
                 var configDictionary = JsonSerializer.Deserialize<Dictionary<string, ProxyConfig>>(output);
                 // Access and print the configuration details

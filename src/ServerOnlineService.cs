@@ -41,9 +41,7 @@ namespace BrasaRio
 
                     // Создаём объект SampQuery и получаем данные
                     var q = new SampQuery(host, port);
-                    var info = q.GetServerInfo();
-
-                    return info;
+                    return q.GetServerInfo();
                 });
 
                 // 2) Обновляем UI в диспетчере
@@ -117,8 +115,7 @@ namespace BrasaRio
 
                     // Создаём объект SampQuery и получаем данные
                     var q = new SampQuery(host, port);
-                    var players = q.GetServerPlayers();
-                    return players;
+                    return q.GetServerPlayers();
                 }
                 catch
                 {

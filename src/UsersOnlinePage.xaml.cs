@@ -55,7 +55,7 @@ namespace BrasaRio
         /// Each Loaded event creates a new timer; Unloaded stops the previous one, so re-adding this
         /// same page instance to a frame keeps one poller.
         /// </summary>
-        private async void UsersOnlinePage_Loaded(object sender, RoutedEventArgs e)
+        private void UsersOnlinePage_Loaded(object sender, RoutedEventArgs e)
         {
             StartAutoUpdate();
 
